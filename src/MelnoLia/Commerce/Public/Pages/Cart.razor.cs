@@ -643,7 +643,7 @@ public class Cart : ComponentBase, IDisposable
 </style>
 """;
 
-    private sealed class InteractiveServerRenderModeAttribute : RenderModeAttribute
+    internal sealed class InteractiveServerRenderModeAttribute : RenderModeAttribute
     {
         /// <summary>
         /// This property supplies the mode that the class-level attribute applies.

@@ -22,7 +22,7 @@ namespace MelnoLia.Commerce.Public.Pages;
 /// </summary>
 [Authorize]
 [Route("/checkout")]
-[RenderModeInteractiveServer]
+[Cart.InteractiveServerRenderMode]
 public class Checkout : ComponentBase, IDisposable
 {
     [Inject] private AuthenticationStateProvider AuthStateProvider { get; set; } = default!;
@@ -982,6 +982,7 @@ public class Checkout : ComponentBase, IDisposable
                 ShippingCost = checkoutState.ShippingCost,
                 Notes = checkoutState.OrderNotes,
                 PaymentMethod = selectedPaymentMethod,
+                DiscountCode = CartService.Cart.DiscountCode,
                 ShippingAddress = new CheckoutAddressRequest
                 {
                     AddressLine1 = checkoutState.ShippingAddress?.AddressLine1 ?? "",

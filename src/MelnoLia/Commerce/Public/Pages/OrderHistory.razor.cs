@@ -15,6 +15,12 @@ public partial class OrderHistory : ComponentBase
     [Inject]
     private ShopApiClient ApiClient { get; set; } = null!;
 
+    /// <summary>
+    /// Set by /account/orders/{id}: that order's details open over the list.
+    /// </summary>
+    [Parameter]
+    public Guid? Id { get; set; }
+
     private List<OrderSummaryDto> _orders = new();
     private OrderDetailDto? _selectedOrder;
     private bool _loading = true;
@@ -26,6 +32,7 @@ public partial class OrderHistory : ComponentBase
     protected override async Task OnInitializedAsync()
     {
         await LoadOrdersAsync();
+        if (Id.HasValue) await ViewOrder(Id.Value);
     }
 
     private async Task LoadOrdersAsync()

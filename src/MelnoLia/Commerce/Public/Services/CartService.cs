@@ -47,8 +47,14 @@ public class CartService
         // calls this first.
         if (_initialized) return;
 
-        // Skip JS interop during prerendering - it will be available after the circuit connects
-        if (!OperatingSystem.IsBrowser() && _jsRuntime is not IJSInProcessRuntime)
+        // JS interop throws while the page is prerendered on the server; it works once the
+        // circuit has connected.
+        string? json;
+        try
+        {
+            json = await _jsRuntime.InvokeAsync<string?>("localStorage.getItem", CartKey);
+        }
+        catch (InvalidOperationException)
         {
             // Returning without setting _initialized means the next operation tries again once
             // interop is available.
@@ -59,7 +65,6 @@ public class CartService
         try
         {
             // Load local cart from storage (fast path)
-            var json = await _jsRuntime.InvokeAsync<string?>("localStorage.getItem", CartKey);
             if (!string.IsNullOrEmpty(json))
             {
                 // Stored JSON that reads as null falls back to an empty cart; JSON that fails to
@@ -107,6 +112,7 @@ public class CartService
             if (backendCart != null)
             {
                 _backendCartId = backendCart.Id;
+                _cart.Id = backendCart.Id;
                 _logger.LogDebug("Synced with backend cart {CartId}", _backendCartId);
             }
         }
@@ -156,7 +162,8 @@ public class CartService
                 UnitPrice = product.Price,
                 Quantity = quantity,
                 MaxQuantity = Math.Min(product.StockQuantity, 99),
-                SelectedOptions = options
+                SelectedOptions = options,
+                Product = product
             });
         }
 
@@ -267,8 +274,8 @@ public class CartService
 
     public async Task ClearCartAsync()
     {
-        // Clearing replaces the whole cart, so any applied discount code goes too.
-        _cart = new Cart();
+        // Clearing replaces the whole cart but keeps its back-end id, so any applied discount code goes too.
+        _cart = new Cart { Id = _cart.Id };
         await SaveCartAsync();
 
         // Sync with backend

@@ -9,7 +9,7 @@ using System.Net.Http.Json;
 using System.Security.Claims;
 using System.Threading.Tasks;
 
-namespace MelnoLia.Commerce.Public.Pages.Checkout;
+namespace MelnoLia.Commerce.Public.Pages;
 
 [Authorize]
 public partial class CheckoutIndex
@@ -70,6 +70,7 @@ public partial class CheckoutIndex
     /// </summary>
     private async Task LoadCartAsync()
     {
+        await CartService.InitializeAsync();
         cart = CartService.Cart;
         if (cart == null || !cart.Items.Any())
         {

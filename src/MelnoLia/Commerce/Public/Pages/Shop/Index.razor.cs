@@ -1,12 +1,13 @@
 using Radzen.Blazor;
 using MelnoLia.Commerce.Domain;
+using MelnoLia.Commerce.Public.Models;
 using MelnoLia.Commerce.Public.Services;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Net.Http.Json;
 using System.Threading.Tasks;
 
-namespace MelnoLia.Commerce.Public.Pages.Shop;
+namespace MelnoLia.Commerce.Public.Pages;
 
 public partial class ShopIndex
 {
