@@ -814,10 +814,11 @@ public class Checkout : ComponentBase, IDisposable
 
             Console.WriteLine($"Loaded {shippingMethods.Count} shipping methods");
 
-            // Auto-select first method if available
-            if (shippingMethods.Any() && checkoutState.SelectedShippingMethod == null)
+            // Keep the selected method while the country still offers it, else select the first
+            // offered (none when the country has none)
+            if (shippingMethods.All(m => m.Id != checkoutState.SelectedShippingMethod?.Id))
             {
-                SelectShipping(shippingMethods.First());
+                SelectShipping(shippingMethods.FirstOrDefault()!);
             }
         }
         catch (Exception ex)
