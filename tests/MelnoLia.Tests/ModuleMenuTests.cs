@@ -23,7 +23,7 @@ public class ModuleMenuTests : BunitContext
 
         var layout = Render<MainLayout>();
 
-        var links = layout.FindAll("header a").Select(a => (a.TextContent, a.GetAttribute("href"))).ToList();
+        var links = layout.FindAll("header a").Select(a => (a.TextContent, a.GetAttribute("href") ?? "")).ToList();
         Assert.Equal(new[] { ("Shop", "/shop"), ("Cart", "/cart"), ("Sign in", "/login") }, links);
     }
 }
