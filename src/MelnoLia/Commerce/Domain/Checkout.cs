@@ -2,7 +2,6 @@ namespace MelnoLia.Commerce.Domain;
 
 public class Brand
 {
-    public Guid Id { get; set; }
     public string Name { get; set; } = "";
     public string Slug { get; set; } = "";
 }
@@ -24,10 +23,9 @@ public class Country
     public string TwoLetterIsoCode { get; set; } = "";
 }
 
+/// <summary>A state or province; the countries served list none yet.</summary>
 public class StateProvince
 {
-    public string Id { get; set; } = "";
-    public string Name { get; set; } = "";
 }
 
 public class Address

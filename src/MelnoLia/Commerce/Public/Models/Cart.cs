@@ -54,5 +54,4 @@ public class CartTotals
 public class GuestCart
 {
     public Guid Id { get; set; }
-    public string SessionId { get; set; } = "";
 }

@@ -2,10 +2,8 @@ namespace MelnoLia.Commerce.Public.Services;
 
 public class PaymentInstructionsDto
 {
-    public Guid OrderId { get; set; }
     public string OrderNumber { get; set; } = "";
     public decimal Total { get; set; }
-    public string PaymentMethod { get; set; } = "";
     public string PaymentStatus { get; set; } = "pending";
     public BankTransferDetailsDto? BankDetails { get; set; }
     public CryptoPaymentDetailsDto? CryptoDetails { get; set; }
