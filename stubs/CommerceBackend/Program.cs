@@ -74,11 +74,12 @@ public static class BackendApp
         api.MapGet("/ShippingMethod/GetActive", () => store.ShippingMethods.Where(m => m.IsEnabled));
         api.MapPost("/ShippingCalculation/Calculate", (ShippingBody body) =>
         {
-            var method = store.ShippingMethods.FirstOrDefault(m => m.Id == body.ShippingMethodId && m.IsEnabled);
-            var country = store.Countries.FirstOrDefault(c => c.Id.ToString() == body.DestinationCountryId);
-            if (method == null || country == null || !method.Countries.Contains(country.Name))
-                return Refused("This shipping method does not deliver there");
-            return method.PriceForWeight(body.TotalWeight) is { } cost ? Results.Ok(cost) : Refused("The order's weight is outside this method's range");
+            try
+            {
+                var (method, _) = store.ShippingTo(body.ShippingMethodId, body.DestinationCountryId);
+                return method.PriceForWeight(body.TotalWeight) is { } cost ? Results.Ok(cost) : Refused("The order's weight is outside this method's range");
+            }
+            catch (RefusedException ex) { return Refused(ex.Message); }
         });
         api.MapGet("/PaymentMethod/GetActive", () => store.PaymentMethods);
         api.MapGet("/Country/GetAll", () => store.Countries.Select(c => new { c.Id, c.Name, c.TwoLetterIsoCode }));
@@ -130,13 +131,10 @@ public static class BackendApp
         {
             var cart = store.Carts.FirstOrDefault(c => c.Id == body.CartId);
             if (cart == null) return Refused("Unknown cart");
-            var country = store.Countries.FirstOrDefault(c => c.Id.ToString() == body.ShippingAddress?.CountryId);
-            var method = store.ShippingMethods.FirstOrDefault(m => m.Id == body.ShippingMethodId && m.IsEnabled);
-            if (method == null || country == null || !method.Countries.Contains(country.Name))
-                return Refused("Choose a shipping method that delivers to your country");
             var paymentMethod = body.PaymentMethod switch { 0 => "test_card", 1 => "paypal", _ => "cod" };
             try
             {
+                var (method, country) = store.ShippingTo(body.ShippingMethodId, body.ShippingAddress?.CountryId);
                 var order = store.PlaceOrder(cart.Items.Select(l => (l.ProductId, l.Quantity)).ToList(), body.ShippingAddress?.Email ?? "",
                     paymentMethod, country.Name,
                     (_, weight) => method.PriceForWeight(weight) ?? throw new RefusedException("The order's weight is outside this method's range"),

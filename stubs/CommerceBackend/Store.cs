@@ -171,6 +171,16 @@ public class Store
         return Math.Round(line.Quantity * line.Product.Price * (rate?.Rate ?? 0) / 100, 2);
     });
 
+    /// <summary>The enabled shipping method and the country (by id) it delivers to, or a refusal.</summary>
+    public (ShippingMethod Method, Country Country) ShippingTo(Guid methodId, string? countryId)
+    {
+        var method = ShippingMethods.FirstOrDefault(m => m.Id == methodId && m.IsEnabled);
+        var country = Countries.FirstOrDefault(c => c.Id.ToString() == countryId);
+        if (method == null || country == null || !method.Countries.Contains(country.Name))
+            throw new RefusedException("Choose a shipping method that delivers to your country");
+        return (method, country);
+    }
+
     public GuestCart GetOrCreateCart(string sessionId)
     {
         lock (_gate)
