@@ -1,9 +1,11 @@
+using System.Security.Claims;
 using MelnoLia.AMS;
 using MelnoLia.AMS.Models;
 using MelnoLia.Commerce.Public;
 using MelnoLia.Commerce.Public.Services;
 using MelnoLia.Commerce.Public.Website.Components;
 using Microsoft.AspNetCore.Authentication.Cookies;
+using Microsoft.AspNetCore.Components.Authorization;
 using Radzen;
 
 var builder = WebApplication.CreateBuilder(args);
@@ -12,7 +14,14 @@ builder.WebHost.UseStaticWebAssets();
 // The pages call the commerce back end with relative api/... addresses on this base.
 var commerceApi = new Uri(builder.Configuration["CommerceApi:BaseUrl"]!);
 builder.Services.AddHttpClient("CommerceApi", client => client.BaseAddress = commerceApi);
-builder.Services.AddScoped(sp => sp.GetRequiredService<IHttpClientFactory>().CreateClient("CommerceApi"));
+// Each call also names the customer signed in on this circuit, whose orders the back end answers with.
+builder.Services.AddScoped(sp =>
+{
+    var client = sp.GetRequiredService<IHttpClientFactory>().CreateClient("CommerceApi");
+    var user = sp.GetRequiredService<AuthenticationStateProvider>().GetAuthenticationStateAsync().GetAwaiter().GetResult().User;
+    client.DefaultRequestHeaders.Add("X-Customer-Email", user.FindFirst(ClaimTypes.Email)?.Value);
+    return client;
+});
 builder.Services.AddScoped<ShopApiClient>();
 builder.Services.AddScoped<CartService>();
 builder.Services.AddScoped<TaxCalculationService>();

@@ -45,6 +45,10 @@ public static class BackendApp
         object Paged(HttpRequest req, (List<Product> Items, int TotalCount, int TotalPages) r) =>
             new { Items = r.Items.Select(p => ToDto(p, req)), r.TotalCount, r.TotalPages };
         IResult Refused(string message) => Results.BadRequest(new { success = false, errorMessage = message });
+        // The storefront names the signed-in customer on each call; an order belongs to the one who placed it.
+        string? Customer(HttpRequest req) => req.Headers["X-Customer-Email"].FirstOrDefault() is { Length: > 0 } email ? email : null;
+        IEnumerable<Order> OrdersOf(HttpRequest req) => Customer(req) is { } customer
+            ? store.Orders.Where(o => string.Equals(o.Customer, customer, StringComparison.OrdinalIgnoreCase)) : [];
 
         api.MapGet("/Product/GetBySlug", (string slug, HttpRequest req) =>
             store.Products.FirstOrDefault(p => p.Slug == slug) is { } p ? Results.Ok(ToDto(p, req)) : Results.NotFound());
@@ -112,7 +116,7 @@ public static class BackendApp
         });
 
         // The storefront's checkout: lines sent with the request, shipping by country name and order total.
-        api.MapPost("/Checkout/Create", (CheckoutBody body) =>
+        api.MapPost("/Checkout/Create", (CheckoutBody body, HttpRequest req) =>
         {
             var countryName = body.ShippingAddress?.Country;
             var method = store.ShippingMethods.FirstOrDefault(m => m.Id == body.ShippingMethodId && m.IsEnabled && m.Countries.Contains(countryName ?? ""));
@@ -120,14 +124,14 @@ public static class BackendApp
             try
             {
                 var order = store.PlaceOrder((body.Items ?? new()).Select(i => (i.ProductId, i.Quantity)).ToList(), body.Email ?? "",
-                    body.PaymentMethod ?? "", countryName, (total, _) => method.PriceFor(total), _ => 0, body.DiscountCode);
+                    body.PaymentMethod ?? "", countryName, (total, _) => method.PriceFor(total), _ => 0, body.DiscountCode, Customer(req));
                 return Results.Ok(new { success = true, orderId = order.Id, orderNumber = order.OrderNumber });
             }
             catch (RefusedException ex) { return Refused(ex.Message); }
         });
 
         // The step-by-step checkout: the guest cart's lines, shipping by weight, tax by the destination's rates.
-        api.MapPost("/Checkout/PlaceOrder", (PlaceOrderBody body) =>
+        api.MapPost("/Checkout/PlaceOrder", (PlaceOrderBody body, HttpRequest req) =>
         {
             var cart = store.Carts.FirstOrDefault(c => c.Id == body.CartId);
             if (cart == null) return Refused("Unknown cart");
@@ -138,20 +142,20 @@ public static class BackendApp
                 var order = store.PlaceOrder(cart.Items.Select(l => (l.ProductId, l.Quantity)).ToList(), body.ShippingAddress?.Email ?? "",
                     paymentMethod, country.Name,
                     (_, weight) => method.PriceForWeight(weight) ?? throw new RefusedException("The order's weight is outside this method's range"),
-                    items => store.TaxFor(country, items), null);
+                    items => store.TaxFor(country, items), null, Customer(req));
                 cart.Items.Clear();
                 return Results.Ok(new { orderId = order.Id, orderNumber = order.OrderNumber });
             }
             catch (RefusedException ex) { return Refused(ex.Message); }
         });
 
-        api.MapGet("/Order/GetMyOrders", (int page, int pageSize) =>
+        api.MapGet("/Order/GetMyOrders", (int page, int pageSize, HttpRequest req) =>
         {
-            var orders = store.Orders.OrderByDescending(o => o.CreatedAt).ToList();
+            var orders = OrdersOf(req).OrderByDescending(o => o.CreatedAt).ToList();
             pageSize = Math.Clamp(pageSize, 1, 100);
             return new { Items = orders.Skip((Math.Max(page, 1) - 1) * pageSize).Take(pageSize), TotalCount = orders.Count, TotalPages = (orders.Count + pageSize - 1) / pageSize };
         });
-        api.MapGet("/Order/GetDetail", (Guid id) => store.Orders.FirstOrDefault(o => o.Id == id) is { } o ? Results.Ok(o) : Results.NotFound());
+        api.MapGet("/Order/GetDetail", (Guid id, HttpRequest req) => OrdersOf(req).FirstOrDefault(o => o.Id == id) is { } o ? Results.Ok(o) : Results.NotFound());
         api.MapGet("/Order/GetPaymentInstructions", (Guid orderId, HttpRequest req) =>
         {
             var order = store.Orders.FirstOrDefault(o => o.Id == orderId);
@@ -181,7 +185,7 @@ public static class BackendApp
 
         // The crypto gateway is outside the shop: this page only says what would be paid.
         app.MapGet("/pay/{orderId:guid}", (Guid orderId) => store.Orders.FirstOrDefault(o => o.Id == orderId) is { } o
-            ? Results.Content($"<h1>Crypto payment stand-in</h1><p>Order {o.OrderNumber}: £{o.Total:N2}. No payment is taken here; the order stays unpaid.</p>", "text/html")
+            ? Results.Content($"<h1>Crypto payment stand-in</h1><p>Order {o.OrderNumber}: £{o.Total:N2}. No payment is taken here; the order stays unpaid.</p>", "text/html; charset=utf-8")
             : Results.NotFound());
 
         app.MapGet("/api/contentpages/slug/{slug}", (string slug) =>

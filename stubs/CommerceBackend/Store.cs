@@ -69,6 +69,8 @@ public class Order
     public string PaymentStatus { get; set; } = "pending";
     public string PaymentMethod { get; set; } = "";
     public string Email { get; set; } = "";
+    /// <summary>The signed-in customer who placed the order; null when nobody was signed in.</summary>
+    public string? Customer { get; set; }
     public string? Country { get; set; }
     public List<OrderLine> Items { get; set; } = new();
     public decimal DiscountAmount { get; set; }
@@ -215,7 +217,7 @@ public class Store
     /// an unknown product or more than is in stock; the stock is taken when the order is made.
     /// </summary>
     public Order PlaceOrder(IReadOnlyList<(Guid ProductId, int Quantity)> lines, string email, string paymentMethod, string? country,
-        Func<decimal, decimal, decimal> shipping, Func<List<(Product Product, int Quantity)>, decimal> tax, string? discountCode)
+        Func<decimal, decimal, decimal> shipping, Func<List<(Product Product, int Quantity)>, decimal> tax, string? discountCode, string? customer)
     {
         lock (_gate)
         {
@@ -234,6 +236,7 @@ public class Store
             {
                 OrderNumber = $"ML-{100001 + Orders.Count}",
                 Email = email,
+                Customer = customer,
                 PaymentMethod = paymentMethod,
                 Country = country,
                 Items = items.Select(i => new OrderLine { ProductId = i.Product.Id, ProductName = i.Product.Name, Quantity = i.Quantity, UnitPrice = i.Product.Price }).ToList()

@@ -128,6 +128,7 @@ public class CheckoutTests : ShopContext
         var order = Store.Orders[0];
         Assert.Equal((204.86m, 11.46m, "cod"), (order.Total, order.TaxAmount, order.PaymentMethod));
         cut.WaitForAssertion(() => Assert.EndsWith($"/checkout/confirmation/{order.Id}", Nav.Uri), Wait);
+        Assert.True(CartService.IsEmpty);
     }
 
     [Fact]

@@ -57,6 +57,10 @@ public class OrderTests : ShopContext
         var big = await PlaceAsync("test_card", ("jute-rug", 1), ("wool-throw", 1), ("velvet-cushion", 2), ("ash-chopping-board", 1));
         for (var i = 0; i < 10; i++) await PlaceAsync("bank_transfer", ("linen-tea-towels", 1));
         Store.Orders[0].CreatedAt = DateTime.UtcNow.AddDays(1); // the four-line order is the newest
+        SignedInAs("lee@example.org");
+        var others = await PlaceAsync("test_card", ("jute-rug", 1));
+        Store.Orders[^1].CreatedAt = DateTime.UtcNow.AddDays(2);
+        SignedInAs("jane@example.com");
 
         var cut = Render<OrderHistory>();
         cut.WaitForAssertion(() => Assert.Equal(10, cut.FindAll(".order-card").Count), Wait);
@@ -64,6 +68,7 @@ public class OrderTests : ShopContext
         Assert.Equal(3, cut.Find(".order-card").QuerySelectorAll(".order-item").Length);
         Assert.Contains("+1 more item(s)", cut.Find(".more-items").TextContent);
         Assert.NotNull(cut.Find(".pagination"));
+        Assert.DoesNotContain(others.OrderNumber!, cut.Markup);
 
         cut.FindAll(".rz-pager-page").Single(e => e.TextContent.Trim() == "2").Click();
         cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".order-card")), Wait);
@@ -83,5 +88,10 @@ public class OrderTests : ShopContext
 
         cut.WaitForAssertion(() => Assert.Equal($"Order {order.OrderNumber}", cut.Find(".order-detail-dialog h3").TextContent), Wait);
         Assert.Contains("£198.00", cut.Find(".summary-row.total").TextContent);
+
+        SignedInAs("lee@example.org"); // another customer opens no details of it
+        var other = Render<OrderHistory>(p => p.Add(h => h.Id, order.OrderId));
+        other.WaitForElement(".empty-state", Wait);
+        Assert.Empty(other.FindAll(".order-detail-dialog"));
     }
 }

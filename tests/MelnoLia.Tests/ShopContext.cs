@@ -30,6 +30,7 @@ public abstract class ShopContext : BunitContext, IAsyncLifetime
         await _backend.StartAsync();
         var server = _backend.GetTestServer();
         Api = server.CreateClient();
+        SignedInAs("jane@example.com");
 
         JSInterop.Mode = JSRuntimeMode.Loose;
         Services.AddRadzenComponents();
@@ -45,6 +46,13 @@ public abstract class ShopContext : BunitContext, IAsyncLifetime
     {
         await base.DisposeAsync();
         await _backend.DisposeAsync();
+    }
+
+    /// <summary>Names the signed-in customer on the back-end calls, as the website's client does.</summary>
+    protected void SignedInAs(string email)
+    {
+        Api.DefaultRequestHeaders.Remove("X-Customer-Email");
+        Api.DefaultRequestHeaders.Add("X-Customer-Email", email);
     }
 
     protected Product ProductBySlug(string slug) => Store.Products.Single(p => p.Slug == slug);

@@ -356,6 +356,7 @@ public partial class CheckoutIndex
                     : null;
                 if (orderId != null)
                 {
+                    await CartService.ClearCartAsync();
                     Navigation.NavigateTo($"/checkout/confirmation/{orderId}");
                 }
                 else
