@@ -33,7 +33,7 @@ public class CartTests : ShopContext
         Assert.Contains(Notifications.Messages, m => m.Summary == "Item Removed" && m.Detail == "Aurora Table Lamp removed from cart");
 
         Button(cut, "Proceed to Checkout").Click();
-        Assert.EndsWith("/checkout", Nav.Uri);
+        cut.WaitForAssertion(() => Assert.EndsWith("/checkout", Nav.Uri), Wait);
     }
 
     [Fact]

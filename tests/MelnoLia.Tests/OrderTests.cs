@@ -37,9 +37,9 @@ public class OrderTests : ShopContext
         Assert.Equal("ML-100001", JSInterop.VerifyInvoke("navigator.clipboard.writeText").Arguments.Single());
 
         cut.FindAll("button").Single(b => b.TextContent.Contains("View My Orders")).Click();
-        Assert.EndsWith("/account/orders", Nav.Uri);
+        cut.WaitForAssertion(() => Assert.EndsWith("/account/orders", Nav.Uri), Wait);
         cut.FindAll("button").Single(b => b.TextContent.Contains("Continue Shopping")).Click();
-        Assert.EndsWith("/shop", Nav.Uri);
+        cut.WaitForAssertion(() => Assert.EndsWith("/shop", Nav.Uri), Wait);
 
         var crypto = await PlaceAsync("dalsalixpay", ("jute-rug", 1));
         var cryptoPage = Render<OrderConfirmation>(p => p.Add(c => c.OrderId, crypto.OrderId!.Value));
