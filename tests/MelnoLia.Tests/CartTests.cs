@@ -37,6 +37,23 @@ public class CartTests : ShopContext
     }
 
     [Fact]
+    public async Task Option_lines_of_one_product_change_on_their_own()
+    {
+        await CartService.InitializeAsync();
+        for (var i = 0; i < 50 && CartService.BackendCartId == null; i++) await Task.Delay(50);
+        var lamp = await Client.GetProductBySlugAsync("aurora-table-lamp");
+        await CartService.AddItemAsync(lamp!, 1, new() { ["Shade"] = "Linen" });
+        await CartService.AddItemAsync(lamp!, 1, new() { ["Shade"] = "Brass" });
+        var cut = Render<CartPage>();
+
+        cut.FindAll(".cart-item")[1].QuerySelector(".item-quantity button:last-child")!.Click();
+        cut.WaitForAssertion(() => Assert.Equal(new[] { "1", "2" }, cut.FindAll(".quantity-value").Select(e => e.TextContent)), Wait);
+        cut.FindAll(".item-remove button")[1].Click();
+        cut.WaitForAssertion(() => Assert.Equal("Shade: Linen", cut.Find(".item-options").TextContent), Wait);
+        cut.WaitForAssertion(() => Assert.Equal(1, Store.Carts.Single().Items.Single().Quantity), Wait); // the back end keeps the Linen lamp
+    }
+
+    [Fact]
     public async Task Discount_codes_apply_warn_and_come_off()
     {
         await AddToCartAsync("aurora-table-lamp", 2);

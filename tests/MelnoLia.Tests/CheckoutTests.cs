@@ -122,6 +122,13 @@ public class CheckoutTests : ShopContext
         Next().Click();
 
         cut.WaitForAssertion(() => Assert.Equal("Subtotal£158.00Shipping£35.40Tax£11.46Total£204.86", cut.Find(".totals").TextContent.Replace(" ", "").Replace("\n", "")), Wait);
+        ProductBySlug("copper-saucepan").StockQuantity = 1; // the back end refuses: the shopper is told and stays
+        cut.FindAll("button").Single(b => b.TextContent.Trim() == "Place Order").Click();
+        cut.WaitForAssertion(() => Assert.Contains(Notifications.Messages, m => m.Summary == "Order Failed"), Wait);
+        Assert.Empty(Store.Orders);
+        Assert.False(CartService.IsEmpty);
+
+        ProductBySlug("copper-saucepan").StockQuantity = 15;
         cut.FindAll("button").Single(b => b.TextContent.Trim() == "Place Order").Click();
 
         cut.WaitForAssertion(() => Assert.Single(Store.Orders), Wait);

@@ -22,9 +22,9 @@ public class ContentPageTests : ShopContext
     [Fact]
     public void Reserved_slug_is_not_found_without_asking_the_back_end()
     {
-        Store.ContentPages.Add(new MelnoLia.CommerceBackend.ContentPage { Title = "Cart help", Slug = "cart-help", IsPublished = true });
+        Store.ContentPages.Add(new MelnoLia.CommerceBackend.ContentPage { Title = "Cart", Slug = "cart", IsPublished = true });
 
-        var page = Render<ContentPage>(p => p.Add(c => c.Slug, "cart-help"));
+        var page = Render<ContentPage>(p => p.Add(c => c.Slug, "cart"));
 
         page.WaitForAssertion(() => Assert.Contains("Page Not Found", page.Markup), Wait);
     }

@@ -49,6 +49,10 @@ public class OrderTests : ShopContext
         var card = await PlaceAsync("test_card", ("jute-rug", 1));
         var cardPage = Render<OrderConfirmation>(p => p.Add(c => c.OrderId, card.OrderId!.Value));
         cardPage.WaitForAssertion(() => Assert.Contains("Payment pending", cardPage.Find(".card-status").TextContent), Wait);
+
+        var unknown = Render<OrderConfirmation>(p => p.Add(c => c.OrderId, Guid.NewGuid()));
+        unknown.WaitForAssertion(() => Assert.Contains("could not be loaded", unknown.Find(".important-note").TextContent), Wait);
+        Assert.Equal("Unavailable", unknown.FindAll(".info-row .value")[1].TextContent);
     }
 
     [Fact]

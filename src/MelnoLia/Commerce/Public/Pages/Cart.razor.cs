@@ -148,7 +148,7 @@ public class Cart : ComponentBase, IDisposable
                 builder.AddComponentParameter(65, "Size", ButtonSize.Small);
                 // The item's quantity is read when the button is clicked. This button is disabled
                 // at 1, so it never asks for 0; taking a line out is left to the remove button.
-                builder.AddComponentParameter(66, "Click", EventCallback.Factory.Create<MouseEventArgs>(this, () => UpdateQuantity(item.ProductId, item.Quantity - 1)));
+                builder.AddComponentParameter(66, "Click", EventCallback.Factory.Create<MouseEventArgs>(this, () => UpdateQuantity(item.ProductId, item.Quantity - 1, item.SelectedOptions)));
                 builder.AddComponentParameter(67, "Disabled", item.Quantity <= 1);
                 builder.CloseComponent();
                 builder.OpenElement(69, "span");
@@ -159,7 +159,7 @@ public class Cart : ComponentBase, IDisposable
                 builder.AddComponentParameter(74, "Icon", "add");
                 builder.AddComponentParameter(75, "ButtonStyle", ButtonStyle.Light);
                 builder.AddComponentParameter(76, "Size", ButtonSize.Small);
-                builder.AddComponentParameter(77, "Click", EventCallback.Factory.Create<MouseEventArgs>(this, () => UpdateQuantity(item.ProductId, item.Quantity + 1)));
+                builder.AddComponentParameter(77, "Click", EventCallback.Factory.Create<MouseEventArgs>(this, () => UpdateQuantity(item.ProductId, item.Quantity + 1, item.SelectedOptions)));
                 // The add button stops at the item's MaxQuantity, so the page never asks for more
                 // than that.
                 builder.AddComponentParameter(78, "Disabled", item.Quantity >= item.MaxQuantity);
@@ -181,7 +181,7 @@ public class Cart : ComponentBase, IDisposable
                 builder.AddComponentParameter(90, "ButtonStyle", ButtonStyle.Danger);
                 builder.AddComponentParameter(91, "Variant", Variant.Text);
                 builder.AddComponentParameter(92, "Size", ButtonSize.Small);
-                builder.AddComponentParameter(93, "Click", EventCallback.Factory.Create<MouseEventArgs>(this, () => RemoveItem(item.ProductId, item.ProductName)));
+                builder.AddComponentParameter(93, "Click", EventCallback.Factory.Create<MouseEventArgs>(this, () => RemoveItem(item.ProductId, item.ProductName, item.SelectedOptions)));
                 builder.CloseComponent();
                 builder.CloseElement();
 
@@ -319,10 +319,11 @@ public class Cart : ComponentBase, IDisposable
 
     protected override async Task OnInitializedAsync()
     {
-        await CartService.InitializeAsync();
-        // Subscribe only after the cart is loaded. From then on, any change the service reports
-        // redraws this page, including changes made by the handlers below.
+        // Subscribe before the cart loads, so a Dispose that runs while it is loading removes the
+        // handler. From then on, any change the service reports redraws this page, including
+        // changes made by the handlers below.
         CartService.OnCartChanged += StateHasChanged;
+        await CartService.InitializeAsync();
     }
 
     public void Dispose()
@@ -333,14 +334,14 @@ public class Cart : ComponentBase, IDisposable
         CartService.OnCartChanged -= StateHasChanged;
     }
 
-    private async Task UpdateQuantity(Guid productId, int quantity)
+    private async Task UpdateQuantity(Guid productId, int quantity, Dictionary<string, string>? options)
     {
-        await CartService.UpdateQuantityAsync(productId, quantity);
+        await CartService.UpdateQuantityAsync(productId, quantity, options);
     }
 
-    private async Task RemoveItem(Guid productId, string productName)
+    private async Task RemoveItem(Guid productId, string productName, Dictionary<string, string>? options)
     {
-        await CartService.RemoveItemAsync(productId);
+        await CartService.RemoveItemAsync(productId, options);
         // The notice is shown only after removal finishes, and it uses the name captured when the
         // row was drawn. It closes after 3000 ms.
         NotificationService.Notify(NotificationSeverity.Info, "Item Removed", $"{productName} removed from cart", 3000);

@@ -488,8 +488,8 @@ public class Checkout : ComponentBase, IDisposable
         }
         else
         {
-            // An empty list also appears when the shipping fetch failed. The failure is only
-            // written to the console, so the same warning is shown in that case.
+            // An empty list also appears when the shipping fetch failed. The failure itself is
+            // shown as an error notice, beside this warning.
             RenderWarningAlert(builder, 25, "Please select a country to see shipping options.");
         }
 
@@ -824,6 +824,8 @@ public class Checkout : ComponentBase, IDisposable
         catch (Exception ex)
         {
             Console.WriteLine($"Failed to load shipping methods: {ex.Message}");
+            NotificationService.Notify(NotificationSeverity.Error, "Error",
+                "Failed to load shipping options. Please try again.", duration: 3000);
         }
         finally
         {

@@ -104,10 +104,9 @@ public class ContentPage : ComponentBase
 
         // Check if this is a known non-content route
         var reservedRoutes = new[] { "shop", "cart", "checkout", "account", "admin", "login", "register" };
-        // Matching is by case-insensitive prefix, so any slug that begins with one of these words
-        // (for example "Shop-news" or "cartoon") shows the not-found message without sending a
-        // request.
-        if (reservedRoutes.Any(r => Slug.StartsWith(r, StringComparison.OrdinalIgnoreCase)))
+        // Matching is by whole slug, case-insensitive, so "Shop" shows the not-found message
+        // without sending a request, while "shop-news" or "cartoon" is fetched as usual.
+        if (reservedRoutes.Contains(Slug, StringComparer.OrdinalIgnoreCase))
         {
             _page = null;
             _isLoading = false;
@@ -117,26 +116,33 @@ public class ContentPage : ComponentBase
         // This is set again on every slug change so the previous page's body is hidden while the
         // new one loads.
         _isLoading = true;
+        var slug = Slug;
+        ContentPageDto? page = null;
         try
         {
             // Try to fetch content page by slug
-            _page = await _httpClient.GetFromJsonAsync<ContentPageDto>(
-                $"api/contentpages/slug/{Slug}");
+            page = await _httpClient.GetFromJsonAsync<ContentPageDto>(
+                $"api/contentpages/slug/{slug}");
         }
         catch (HttpRequestException ex) when (ex.StatusCode == System.Net.HttpStatusCode.NotFound)
         {
-            _page = null;
+            page = null;
         }
         catch
         {
             // Any other failure, such as a network or JSON error, is shown as not found too.
-            _page = null;
+            page = null;
         }
         finally
         {
             // The loading flag is cleared whatever the outcome, so a failed request ends in the
-            // not-found view rather than a spinner that never stops.
-            _isLoading = false;
+            // not-found view rather than a spinner that never stops. A response for a slug the
+            // page has since left is dropped, so it cannot show under the newer slug.
+            if (slug == Slug)
+            {
+                _page = page;
+                _isLoading = false;
+            }
         }
     }
 

@@ -39,9 +39,9 @@ public class OrderConfirmation : ComponentBase
         }
         catch (Exception ex)
         {
-            // A failed load leaves paymentInfo null and only logs to the console. The page then
-            // drops the payment sections, the order number falls back to the id prefix, and the
-            // total stays "Loading...".
+            // A failed load leaves paymentInfo null. The page then drops the payment sections,
+            // the order number falls back to the id prefix, and a note says the details could not
+            // be loaded.
             Console.WriteLine($"Error loading payment instructions: {ex.Message}");
         }
         finally
@@ -54,9 +54,8 @@ public class OrderConfirmation : ComponentBase
 
     private string GetPaymentStatusDisplay(string? status)
     {
-        // Matching is case-insensitive, and a null or unrecognised status reads as "Pending". The
-        // card section below compares PaymentStatus with "paid" case-sensitively, so "Paid" would
-        // show the status text "Paid" here but the pending icon and styling there.
+        // Matching is case-insensitive, and a null or unrecognised status reads as "Pending", as
+        // in the status class and the card section below.
         return status?.ToLowerInvariant() switch
         {
             "paid" => "Paid",
@@ -126,17 +125,17 @@ public class OrderConfirmation : ComponentBase
         AddInfoRow(builder, 14, "Order Number", "value order-number",
             paymentInfo?.OrderNumber ?? OrderId.ToString().Substring(0, 8).ToUpper());
         AddInfoRow(builder, 15, "Total", "value",
-            paymentInfo != null ? $"£{paymentInfo.Total:N2}" : "Loading...");
-        // The CSS class uses the raw status string, so only exact lowercase "pending" and "paid"
+            paymentInfo != null ? $"£{paymentInfo.Total:N2}" : isLoading ? "Loading..." : "Unavailable");
+        // The CSS class uses the lower-cased status, so "pending" and "paid" in any letter case
         // pick up the coloured .status-pending and .status-paid styles. Any other value gets a
         // class with no style.
-        AddInfoRow(builder, 16, "Payment Status", "value status-" + (paymentInfo?.PaymentStatus ?? "pending"),
+        AddInfoRow(builder, 16, "Payment Status", "value status-" + (paymentInfo?.PaymentStatus?.ToLowerInvariant() ?? "pending"),
             GetPaymentStatusDisplay(paymentInfo?.PaymentStatus));
         builder.CloseElement();
 
-        // While loading, only the spinner shows. After loading, a null paymentInfo shows no
-        // payment sections at all. The bank, crypto and card blocks are independent, so more than
-        // one can appear together.
+        // While loading, only the spinner shows. After loading, a null paymentInfo (a failed or
+        // not-found request) shows a note in place of the payment sections. The bank, crypto and
+        // card blocks are independent, so more than one can appear together.
         if (isLoading)
         {
             builder.OpenElement(17, "div");
@@ -239,10 +238,9 @@ public class OrderConfirmation : ComponentBase
             var card = paymentInfo.CardDetails;
             if (card != null)
             {
-                // This is an exact, case-sensitive match, unlike GetPaymentStatusDisplay. It only
-                // chooses the icon and the paid/pending CSS class; the text shown comes from
-                // card.Status.
-                bool isPaid = paymentInfo.PaymentStatus == "paid";
+                // This matches case-insensitively, like GetPaymentStatusDisplay. It only chooses
+                // the icon and the paid/pending CSS class; the text shown comes from card.Status.
+                bool isPaid = string.Equals(paymentInfo.PaymentStatus, "paid", StringComparison.OrdinalIgnoreCase);
 
                 builder.OpenElement(60, "div");
                 builder.AddAttribute(61, "class", "payment-instructions card-payment");
@@ -276,6 +274,10 @@ public class OrderConfirmation : ComponentBase
                 builder.CloseElement();
                 builder.CloseElement();
             }
+        }
+        else
+        {
+            AddImportantNote(builder, 107, "Your payment details could not be loaded. Please refresh the page or check My Orders.");
         }
 
         // Next steps

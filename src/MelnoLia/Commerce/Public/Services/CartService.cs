@@ -147,11 +147,16 @@ public class CartService
         if (existingItem != null)
         {
             // Adding to an existing line is capped at that line's MaxQuantity: with 97 in the
-            // cart, a cap of 99 and 5 more added, the line holds 99, not 102.
+            // cart, a cap of 99 and 5 more added, the line holds 99, not 102, and 2 were added.
+            var before = existingItem.Quantity;
             existingItem.Quantity = Math.Min(existingItem.Quantity + quantity, existingItem.MaxQuantity);
+            quantity = existingItem.Quantity - before;
         }
         else
         {
+            // A new line is capped the same way, at the stock and at 99.
+            var maxQuantity = Math.Min(product.StockQuantity, 99);
+            quantity = Math.Min(quantity, maxQuantity);
             _cart.Items.Add(new CartItem
             {
                 ProductId = product.Id,
@@ -161,7 +166,7 @@ public class CartService
                 ImageUrl = product.ImageUrl,
                 UnitPrice = product.Price,
                 Quantity = quantity,
-                MaxQuantity = Math.Min(product.StockQuantity, 99),
+                MaxQuantity = maxQuantity,
                 SelectedOptions = options,
                 Product = product
             });
@@ -172,8 +177,7 @@ public class CartService
         // Sync with backend (background, non-blocking)
         if (_backendCartId != null)
         {
-            // The backend receives the requested quantity, not the capped amount the local line
-            // ends up with.
+            // The backend receives the amount the local line gained after capping.
             _ = SafeBackendOperationAsync(
                 () => _apiClient.AddToBackendCartAsync(_backendCartId.Value, product.Id, quantity),
                 "add item to backend cart");
@@ -182,13 +186,13 @@ public class CartService
         OnCartChanged?.Invoke();
     }
 
-    public async Task UpdateQuantityAsync(Guid productId, int quantity)
+    public async Task UpdateQuantityAsync(Guid productId, int quantity, Dictionary<string, string>? options = null)
     {
         await InitializeAsync();
 
-        // Updates and removals match on ProductId only, so when a product has several option
-        // lines, only the first one found is changed or removed.
-        var item = _cart.Items.FirstOrDefault(i => i.ProductId == productId);
+        // Updates and removals match on product and selected options together, as lines are
+        // keyed in AddItemAsync, so each option line of a product is changed on its own.
+        var item = _cart.Items.FirstOrDefault(i => i.ProductId == productId && OptionsMatch(i.SelectedOptions, options));
         if (item != null)
         {
             // A quantity of zero or less removes the line instead of storing it.
@@ -200,21 +204,21 @@ public class CartService
                 if (_backendCartId != null)
                 {
                     _ = SafeBackendOperationAsync(
-                        () => _apiClient.RemoveFromBackendCartAsync(_backendCartId.Value, productId),
+                        () => SetBackendProductQuantityAsync(productId),
                         "remove item from backend cart");
                 }
             }
             else
             {
-                // Values above MaxQuantity are cut to it, and the backend is sent the cut value
-                // read from the item.
+                // Values above MaxQuantity are cut to it, and the backend is sent the product's
+                // total after the cut.
                 item.Quantity = Math.Min(quantity, item.MaxQuantity);
 
                 // Sync with backend
                 if (_backendCartId != null)
                 {
                     _ = SafeBackendOperationAsync(
-                        () => _apiClient.UpdateBackendCartItemAsync(_backendCartId.Value, productId, item.Quantity),
+                        () => SetBackendProductQuantityAsync(productId),
                         "update item quantity in backend cart");
                 }
             }
@@ -224,11 +228,11 @@ public class CartService
         }
     }
 
-    public async Task RemoveItemAsync(Guid productId)
+    public async Task RemoveItemAsync(Guid productId, Dictionary<string, string>? options = null)
     {
         await InitializeAsync();
 
-        var item = _cart.Items.FirstOrDefault(i => i.ProductId == productId);
+        var item = _cart.Items.FirstOrDefault(i => i.ProductId == productId && OptionsMatch(i.SelectedOptions, options));
         if (item != null)
         {
             _cart.Items.Remove(item);
@@ -238,7 +242,7 @@ public class CartService
             if (_backendCartId != null)
             {
                 _ = SafeBackendOperationAsync(
-                    () => _apiClient.RemoveFromBackendCartAsync(_backendCartId.Value, productId),
+                    () => SetBackendProductQuantityAsync(productId),
                     "remove item from backend cart");
             }
 
@@ -312,6 +316,18 @@ public class CartService
                 "Failed to {Operation} - local cart may be out of sync with backend",
                 operationName);
         }
+    }
+
+    /// <summary>
+    /// The backend holds one line a product, so it is sent the total of the product's option lines,
+    /// and the product is removed there once no line of it is left.
+    /// </summary>
+    private Task<bool> SetBackendProductQuantityAsync(Guid productId)
+    {
+        var quantity = _cart.Items.Where(i => i.ProductId == productId).Sum(i => i.Quantity);
+        return quantity > 0
+            ? _apiClient.UpdateBackendCartItemAsync(_backendCartId!.Value, productId, quantity)
+            : _apiClient.RemoveFromBackendCartAsync(_backendCartId!.Value, productId);
     }
 
     private async Task SaveCartAsync()

@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.Extensions.DependencyInjection;
 using MelnoLia.Commerce.Domain;
 using MelnoLia.Commerce.Public.Services;
+using Radzen;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Net.Http.Json;
@@ -299,8 +300,8 @@ public partial class CheckoutIndex
     }
 
     /// <summary>
-    /// Without a cart nothing is sent. Every failure below is written only to the console, and the
-    /// user stays on the page.
+    /// Without a cart nothing is sent. Every failure below is written to the console and shown to
+    /// the user, who stays on the page.
     /// </summary>
     private async Task PlaceOrder()
     {
@@ -372,6 +373,7 @@ public partial class CheckoutIndex
         catch (Exception ex)
         {
             Console.WriteLine($"Error placing order: {ex.Message}");
+            NotificationService.Notify(NotificationSeverity.Error, "Order Failed", "Failed to place order. Please try again.", duration: 3000);
         }
     }
 

@@ -107,8 +107,9 @@ public partial class ShopIndex
         }
         catch
         {
-            // On failure totalProducts is left unchanged.
+            // On failure the list and its count are both emptied.
             productsResult = new PagedResult<Product>();
+            totalProducts = 0;
         }
         finally
         {
