@@ -41,16 +41,24 @@ public class CartTests : ShopContext
     {
         await CartService.InitializeAsync();
         for (var i = 0; i < 50 && CartService.BackendCartId == null; i++) await Task.Delay(50);
+        // The back end is kept in step in the background: each step waits for it, so the calls land in order.
+        async Task<int> BackendQuantity(int expected)
+        {
+            for (var i = 0; i < 50 && Store.Carts.Single().Items.Sum(l => l.Quantity) != expected; i++) await Task.Delay(50);
+            return Store.Carts.Single().Items.Sum(l => l.Quantity);
+        }
         var lamp = await Client.GetProductBySlugAsync("aurora-table-lamp");
         await CartService.AddItemAsync(lamp!, 1, new() { ["Shade"] = "Linen" });
         await CartService.AddItemAsync(lamp!, 1, new() { ["Shade"] = "Brass" });
+        Assert.Equal(2, await BackendQuantity(2));
         var cut = Render<CartPage>();
 
         cut.FindAll(".cart-item")[1].QuerySelector(".item-quantity button:last-child")!.Click();
         cut.WaitForAssertion(() => Assert.Equal(new[] { "1", "2" }, cut.FindAll(".quantity-value").Select(e => e.TextContent)), Wait);
+        Assert.Equal(3, await BackendQuantity(3));
         cut.FindAll(".item-remove button")[1].Click();
         cut.WaitForAssertion(() => Assert.Equal("Shade: Linen", cut.Find(".item-options").TextContent), Wait);
-        cut.WaitForAssertion(() => Assert.Equal(1, Store.Carts.Single().Items.Single().Quantity), Wait); // the back end keeps the Linen lamp
+        Assert.Equal(1, await BackendQuantity(1)); // the back end keeps the Linen lamp
     }
 
     [Fact]

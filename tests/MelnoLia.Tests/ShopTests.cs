@@ -28,7 +28,7 @@ public class ShopTests : ShopContext
         Assert.Contains(Notifications.Messages, m => m.Summary == "Added to Cart");
 
         cut.Find(".product-card").Click();
-        Assert.EndsWith("/shop/product/aurora-table-lamp", Nav.Uri);
+        cut.WaitForAssertion(() => Assert.EndsWith("/shop/product/aurora-table-lamp", Nav.Uri), Wait);
     }
 
     [Fact]
