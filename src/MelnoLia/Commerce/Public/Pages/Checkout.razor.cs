@@ -358,7 +358,7 @@ public class Checkout : ComponentBase, IDisposable
         // value already selected.
         builder.AddComponentParameter(16, "Value", checkoutState.ShippingAddress.Country);
         builder.AddComponentParameter(17, "ValueChanged", EventCallback.Factory.Create<string>(this,
-            (Action<string>)(value => checkoutState.ShippingAddress.Country = value)));
+            value => checkoutState.ShippingAddress.Country = value));
         builder.AddComponentParameter(18, "ValueExpression",
             (Expression<Func<string>>)(() => checkoutState.ShippingAddress.Country));
         builder.CloseComponent();
@@ -604,7 +604,7 @@ public class Checkout : ComponentBase, IDisposable
         builder.AddComponentParameter(6, "Style", "width: 100%");
         builder.AddComponentParameter(7, "Value", checkoutState.OrderNotes);
         builder.AddComponentParameter(8, "ValueChanged", EventCallback.Factory.Create<string>(this,
-            (Action<string>)(value => checkoutState.OrderNotes = value)));
+            value => checkoutState.OrderNotes = value));
         builder.AddComponentParameter(9, "ValueExpression", (Expression<Func<string>>)(() => checkoutState.OrderNotes));
         builder.CloseComponent();
         builder.CloseElement();

@@ -136,7 +136,7 @@ public partial class Shop
         await LoadProductsAsync();
     }
 
-    private async Task OnPageChanged(Radzen.PagerEventArgs args)
+    private async Task OnPageChanged(PagerEventArgs args)
     {
         // The Radzen pager index starts at 0 while the API page starts at 1, so index 2 requests
         // page 3.

@@ -40,8 +40,8 @@ public partial class CheckoutIndex
     private IEnumerable<StateProvince>? billingStates;
 
     // Addresses
-    private MelnoLia.Commerce.Domain.Address shippingAddress = new();
-    private MelnoLia.Commerce.Domain.Address billingAddress = new();
+    private Address shippingAddress = new();
+    private Address billingAddress = new();
     private bool billingIsShipping = true;
 
     // Delivery
@@ -122,8 +122,8 @@ public partial class CheckoutIndex
                 var defaultCountry = countries.FirstOrDefault(c => c.TwoLetterIsoCode == "US");
                 if (defaultCountry != null)
                 {
-                    shippingAddress.CountryId = (string?)defaultCountry.Id.ToString();
-                    billingAddress.CountryId = (string?)defaultCountry.Id.ToString();
+                    shippingAddress.CountryId = defaultCountry.Id.ToString();
+                    billingAddress.CountryId = defaultCountry.Id.ToString();
                     await OnShippingCountryChanged();
                     await OnBillingCountryChanged();
                 }
@@ -221,7 +221,7 @@ public partial class CheckoutIndex
         subtotal = cart.Subtotal;
 
         // Calculate tax using TaxCalculationService
-        var taxService = ScopedService.GetRequiredService<MelnoLia.Commerce.Public.Services.TaxCalculationService>();
+        var taxService = ScopedService.GetRequiredService<TaxCalculationService>();
         // TaxCategoryId is null for items whose Product is not loaded.
         var lineItems = cart?.Items.Select(item => new TaxCalculationService.TaxLineItem
         {
