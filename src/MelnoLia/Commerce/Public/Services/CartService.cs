@@ -73,8 +73,7 @@ public class CartService
             }
 
             // Get or create session ID for backend sync
-            var sessionJson = await _jsRuntime.InvokeAsync<string?>("localStorage.getItem", SessionKey);
-            _sessionId = sessionJson;
+            _sessionId = await _jsRuntime.InvokeAsync<string?>("localStorage.getItem", SessionKey);
             if (string.IsNullOrEmpty(_sessionId))
             {
                 // A new session ID is made only when none is stored, so the same guest cart is

@@ -246,7 +246,7 @@ public partial class CheckoutIndex
     {
         return (currentStep, canProceed) switch
         {
-            (CheckoutStep.Shipping, var _) =>
+            (CheckoutStep.Shipping, _) =>
                 !string.IsNullOrEmpty(shippingAddress.FirstName) &&
                 !string.IsNullOrEmpty(shippingAddress.LastName) &&
                 !string.IsNullOrEmpty(shippingAddress.Email) &&
@@ -254,8 +254,8 @@ public partial class CheckoutIndex
                 !string.IsNullOrEmpty(shippingAddress.City) &&
                 shippingAddress.StateProvinceId != null &&
                 shippingAddress.ZipPostalCode != null,
-            (CheckoutStep.Delivery, var _) => selectedShippingMethodId.HasValue,
-            (CheckoutStep.Payment, var _) => paymentMethod switch
+            (CheckoutStep.Delivery, _) => selectedShippingMethodId.HasValue,
+            (CheckoutStep.Payment, _) => paymentMethod switch
             {
                 PaymentMethodType.CreditCard =>
                     !string.IsNullOrEmpty(paymentCard.CardholderName) &&
@@ -266,7 +266,7 @@ public partial class CheckoutIndex
                 PaymentMethodType.COD => true,
                 _ => false
             },
-            (CheckoutStep.Review, var _) => true,
+            (CheckoutStep.Review, _) => true,
             _ => false
         };
     }
@@ -441,7 +441,6 @@ public partial class CheckoutIndex
             ZipPostalCode = shippingAddress.ZipPostalCode,
             PhoneNumber = shippingAddress.PhoneNumber
         };
-        billingIsShipping = true;
         // ToList takes a snapshot, so later changes to shippingStates do not affect billingStates.
         billingStates = shippingStates?.ToList() ?? new List<StateProvince>();
     }
