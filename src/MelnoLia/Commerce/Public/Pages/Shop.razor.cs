@@ -114,7 +114,7 @@ public partial class Shop
 
     private void ViewProduct(Product product)
     {
-        // Falls back to the numeric Id when a product has no slug.
+        // Falls back to the product's Id when it has no slug.
         Navigation.NavigateTo($"/shop/product/{product.Slug ?? product.Id.ToString()}");
     }
 
